@@ -370,11 +370,9 @@ namespace DalviTra
                 return;
             }
 
-            // Unlike the other checks, this uses LoadingManager.Show and not a tip, and nothing
-            // here hides it.
             if (string.IsNullOrEmpty(CoverPath))
             {
-                LoadingManager.Show("请选择封面");
+                TipManager.Tips("请选择封面");
                 return;
             }
 
@@ -457,7 +455,7 @@ namespace DalviTra
         /// </summary>
         /// <param name="book"></param>
         /// <param name="finish"></param>
-        public void ShowWithEdit(SmartBookDbModel book, Action<SmartBookDbModel> finish)
+        public void ShowWithEdit(SmartBookDbModel book, Action<SmartBookDbModel> finish = null)
         {
             this.editBook = book;
             this.groupId = -1;

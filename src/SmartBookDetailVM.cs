@@ -145,6 +145,7 @@ namespace DalviTra
             {
                 return backClick ?? (backClick = new RelayCommand(() =>
                 {
+                    SmartBookListVM.Instance.Show();
                 }));
             }
         }
@@ -266,7 +267,7 @@ namespace DalviTra
                     var textBlock = (FrameworkElement)obj;
                     var file = (SmartPresentationDbModel)textBlock.DataContext;
 
-                    SmartTeachRightMenuManager.Show(new List<ListAlertItem>
+                    RightMenuManager.Show(new List<ListAlertItem>
                     {
                         ListAlertItem.Common("制作"),
                         ListAlertItem.Common("导出"),

@@ -40,12 +40,12 @@ namespace DalviTra
 
         private void Grid_Drop(object sender, DragEventArgs e)
         {
-            // Only file drops are forwarded, and the path array goes to DragFilesHandle
+            // Only file drops are forwarded, and the path array goes to PptImportWhenOpen
             // subscribers.
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
                 string[] dataFormats = (string[])e.Data.GetData(DataFormats.FileDrop);
-                MessengerHelper.Send(HomeEvents.DragFilesHandle, dataFormats);
+                MessengerHelper.Send(HomeEvents.PptImportWhenOpen, dataFormats);
             }
         }
 

@@ -1,9 +1,5 @@
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using DalviTra.Bos;
-using DalviTra.Courseware;
-using DalviTra.Tools;
-using DalviTraManager;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

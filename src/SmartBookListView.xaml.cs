@@ -45,7 +45,7 @@ namespace DalviTra
             {
                 if (r.Tag is SmartCourseEditionModel model)
                 {
-                    MessengerHelper.Send(SmartBlockEvents.SelectBaseCourseFamilyHandle, model);
+                    MessengerHelper.Send(SmartBlockEvents.SECOND_LEVEL_CURRICULUM_SELECTED, model);
                     // Closes only for an edition without children. Editions with children keep the
                     // popup open for a deeper pick.
                     if (model.ChildModels == null || (model.ChildModels != null && model.ChildModels.Count == 0))

@@ -3,22 +3,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Controls;
-using CsharpLib;
-using EngineLib;
 using fastJSON;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using MathTag;
-using DalviTra.Bos;
-using DalviTra.Courseware;
-using DalviTraManager;
-using DalviTraModel.response;
-using DalviTraTools;
-using DalviTraTools.bo;
-using TEngine;
-using TEngine.View;
-using DalviTraModel;
 
 
 namespace DalviTra

@@ -1,6 +1,4 @@
 using GalaSoft.MvvmLight.Command;
-using DalviTra.Courseware;
-using DalviTraTools;
 using System.Collections.Generic;
 using System.Linq;
 

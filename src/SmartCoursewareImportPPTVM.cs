@@ -1,7 +1,4 @@
 using GalaSoft.MvvmLight.Command;
-using DalviTra.Courseware;
-using DalviTraModel;
-using DalviTraTools;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -212,7 +209,7 @@ namespace DalviTra
                 return selectedPPTCommand ?? (selectedPPTCommand = new RelayCommand(() => {
                     // Picking a new file replaces the path and the displayed name; cancelling the
                     // picker only hides the loading overlay.
-                    FileManager.ImportFileByType(FileManager.LocalFileType.PPT, false, (string path) => {
+                    FileManager.ImportFileByType(FileManager.LocalFileType.Ppt, false, (string path) => {
                         _filePath = path;
                         SelectedFilePPTName = System.IO.Path.GetFileName(path);
                     }, () => { 

@@ -1,6 +1,4 @@
 using GalaSoft.MvvmLight.Command;
-using DalviTraTools;
-using DalviTra.Courseware;
 using System.Collections.Generic;
 using System.Linq;
 

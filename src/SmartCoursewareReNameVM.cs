@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Command;
-using DalviTraTools;
 
 namespace DalviTra
 {

@@ -1,6 +1,4 @@
 using GalaSoft.MvvmLight.Command;
-using DalviTra.Courseware;
-using DalviTraModel;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,0 +1,10 @@
+namespace DalviTra
+{
+    /// <summary>
+    /// 课件打开方式
+    /// </summary>
+    public enum CousewareOpenType
+    {
+        Auto
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace DalviTra
+{
+    public class CustomDragDrop
+    {
+        public event EventHandler BeginDraging;
+
+        public event EventHandler FinishDrag;
+    }
+}

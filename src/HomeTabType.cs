@@ -1,0 +1,7 @@
+namespace DalviTra
+{
+    public enum HomeTabType
+    {
+        HomeTabSmart
+    }
+}
