@@ -81,7 +81,7 @@ namespace CoursewareServer
                     var deleted = new HashSet<string>();
                     MenuIds(body["delete_menus"] as JsonArray, deleted);
                     RemoveCourseware(c => (string)c["book_id"] == (string)body["book_id"] && deleted.Contains((string)c["menu_id"]));
-                    return menus;
+                    return menus.DeepClone();
                 case "courseware/list":
                     return new JsonArray(courseware.Values.Where(c => (string)c["book_id"] == (string)body["book_id"]).Select(c => c.DeepClone()).ToArray());
                 case "courseware/add":
