@@ -227,7 +227,8 @@ namespace DalviTra.Tests
             WaitFor(() => File.Exists(qj));
             using (var zip = System.IO.Compression.ZipFile.OpenRead(qj))
                 Assert.Equal("page.txt", zip.Entries.Single().FullName);
-            WaitFor(() => progress.Contains("正在导出课程，请等待...100%"));
+            WaitFor(() => progress.Contains("课程导出完成"));
+            Assert.Contains("正在导出课程，请等待...100%", progress);
         }
 
         [Fact]

@@ -39,7 +39,14 @@ namespace DalviTra.Tests
         public void Dispose()
         {
             server.StopAsync().Wait();
-            Directory.Delete(AppSettings.DataFolder, true);
+            try
+            {
+                Directory.Delete(AppSettings.DataFolder, true);
+            }
+            catch (IOException)
+            {
+                // A late background write; the folder is a temporary one.
+            }
         }
 
         /// <summary>
