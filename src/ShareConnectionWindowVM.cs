@@ -1,8 +1,12 @@
-using System;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
 
 namespace DalviTra
 {
-    public class ShareConnectionWindowVM
+    /// <summary>
+    /// 分享链接窗口：显示课件名称和分享链接，可复制链接
+    /// </summary>
+    public class ShareConnectionWindowVM : ViewModelBase
     {
         protected static ShareConnectionWindowVM instance;
 
@@ -11,9 +15,68 @@ namespace DalviTra
             get { return instance ?? (instance = new ShareConnectionWindowVM()); }
         }
 
+        private string name;
+        private string url;
+
+        /// <summary>
+        /// 课件名称
+        /// </summary>
+        public string Name
+        {
+            get { return name; }
+            set { Set(ref name, value); }
+        }
+
+        /// <summary>
+        /// 分享链接
+        /// </summary>
+        public string Url
+        {
+            get { return url; }
+            set { Set(ref url, value); }
+        }
+
+        private RelayCommand copyCommand;
+
+        /// <summary>
+        /// 复制链接到剪贴板
+        /// </summary>
+        public RelayCommand CopyCommand
+        {
+            get { return copyCommand ?? (copyCommand = new RelayCommand(CopyUrl)); }
+        }
+
+        private void CopyUrl()
+        {
+            if (string.IsNullOrEmpty(Url))
+            {
+                TipManager.Tips("没有可复制的链接");
+                return;
+            }
+            try
+            {
+                System.Windows.Clipboard.SetText(Url);
+                TipManager.Tips("复制成功");
+            }
+            catch (System.Runtime.InteropServices.COMException)
+            {
+                // 剪贴板被其他程序占用
+                TipManager.Tips("复制失败，请重试");
+            }
+        }
+
         public void ShowWindow(ShareUrlType type, string sid, string title, string url, string name)
         {
-            throw new NotImplementedException();
+            Name = name;
+            Url = url;
+
+            System.Windows.Window owner = System.Windows.Application.Current?.MainWindow;
+            ShareConnectionWindow window = new ShareConnectionWindow { DataContext = this };
+            if (!string.IsNullOrEmpty(title))
+                window.Title = title;
+            if (owner != null)
+                window.Owner = owner;
+            window.Show();
         }
     }
 }
