@@ -48,21 +48,8 @@ namespace DalviTra
 
         private void CopyUrl()
         {
-            if (string.IsNullOrEmpty(Url))
-            {
-                TipManager.Tips("没有可复制的链接");
-                return;
-            }
-            try
-            {
-                System.Windows.Clipboard.SetText(Url);
-                TipManager.Tips("复制成功");
-            }
-            catch (System.Runtime.InteropServices.COMException)
-            {
-                // 剪贴板被其他程序占用
-                TipManager.Tips("复制失败，请重试");
-            }
+            System.Windows.Clipboard.SetText(Url ?? "");
+            TipManager.Tips("复制成功");
         }
 
         public void ShowWindow(ShareUrlType type, string sid, string title, string url, string name)

@@ -118,7 +118,7 @@ namespace DalviTra
                 "IsUpdataType",
                 typeof(int),
                 typeof(TreeViewItemNameEditView),
-                new FrameworkPropertyMetadata(null));
+                new FrameworkPropertyMetadata(0));
 
         public int IsUpdataType
         {

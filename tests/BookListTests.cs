@@ -129,7 +129,7 @@ namespace DalviTra.Tests
         }
 
         [Fact]
-        public void NewBookWithALocalCoverUploadsIt()
+        public async System.Threading.Tasks.Task NewBookWithALocalCoverUploadsIt()
         {
             string cover = Path.Combine(AppSettings.DataFolder, "cover.png");
             File.WriteAllBytes(cover, new byte[] { 1, 2, 3 });
@@ -144,7 +144,7 @@ namespace DalviTra.Tests
             });
 
             Assert.StartsWith(AppSettings.FileStoreUrl + "ktb/usercourse/", book.cover_url);
-            Assert.Equal(new byte[] { 1, 2, 3 }, new System.Net.Http.HttpClient().GetByteArrayAsync(book.cover_url).Result);
+            Assert.Equal(new byte[] { 1, 2, 3 }, await new System.Net.Http.HttpClient().GetByteArrayAsync(book.cover_url));
         }
 
         [Fact]

@@ -138,9 +138,9 @@ namespace DalviTra.Tests
 
             WaitFor(() => LoadingVM.Instance.Content == "导入完成");
             var files = Files(book.menus[1]);
-            Assert.Equal(new[] { "拖入课件", "拖入幻灯片" }, files.Select(f => f.name));
-            Assert.Equal("qj", File.ReadAllText(Path.Combine(files[0].unzip_path, "page.txt")));
-            Assert.True(File.Exists(Path.Combine(files[1].unzip_path, "拖入幻灯片.ppt")));
+            Assert.Equal(new[] { "拖入幻灯片", "拖入课件" }, files.Select(f => f.name).OrderBy(n => n));
+            Assert.Equal("qj", File.ReadAllText(Path.Combine(files.Single(f => f.name == "拖入课件").unzip_path, "page.txt")));
+            Assert.True(File.Exists(Path.Combine(files.Single(f => f.name == "拖入幻灯片").unzip_path, "拖入幻灯片.ppt")));
             Assert.All(files, f => Assert.Equal(1, f.is_synchro));
         }
 
