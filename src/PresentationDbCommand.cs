@@ -49,6 +49,15 @@ namespace DalviTra
             return command;
         }
 
+        private static void Execute(string sql, params object[] values)
+        {
+            using (var connection = Open())
+            using (var command = Command(connection, sql, values))
+            {
+                command.ExecuteNonQuery();
+            }
+        }
+
         #region 书本
 
         /// <summary>
@@ -86,23 +95,14 @@ namespace DalviTra
         /// </summary>
         public void SaveBook(SmartBookDbModel book)
         {
-            using (var connection = Open())
-            using (var command = Command(connection,
-                "INSERT OR REPLACE INTO book (id, group_id, book_name, update_time, user_id, author, preface, subject, grade, cover_url, menus) VALUES ($0, $1, $2, $3, $4, $5, $6, $7, $8, $9, $10)",
+            Execute("INSERT OR REPLACE INTO book (id, group_id, book_name, update_time, user_id, author, preface, subject, grade, cover_url, menus) VALUES ($0, $1, $2, $3, $4, $5, $6, $7, $8, $9, $10)",
                 book.id, book.group_id, book.book_name, book.update_time, book.user_id, book.author, book.preface, book.subject, book.grade, book.cover_url,
-                JsonConvert.SerializeObject(book.menus)))
-            {
-                command.ExecuteNonQuery();
-            }
+                JsonConvert.SerializeObject(book.menus));
         }
 
         public void SaveBookMenus(string bookId, IEnumerable<CoursewareBookMenu> menus)
         {
-            using (var connection = Open())
-            using (var command = Command(connection, "UPDATE book SET menus = $1 WHERE id = $0", bookId, JsonConvert.SerializeObject(menus)))
-            {
-                command.ExecuteNonQuery();
-            }
+            Execute("UPDATE book SET menus = $1 WHERE id = $0", bookId, JsonConvert.SerializeObject(menus));
         }
 
         /// <summary>
@@ -110,11 +110,7 @@ namespace DalviTra
         /// </summary>
         public void DeleteBook(string id)
         {
-            using (var connection = Open())
-            using (var command = Command(connection, "DELETE FROM presentation WHERE book_id = $0; DELETE FROM book WHERE id = $0", id))
-            {
-                command.ExecuteNonQuery();
-            }
+            Execute("DELETE FROM presentation WHERE book_id = $0; DELETE FROM book WHERE id = $0", id);
         }
 
         private List<ICoursewareBook> QueryBooks(string sql, params object[] values)
@@ -183,23 +179,14 @@ namespace DalviTra
         /// </summary>
         public void UpdatePresentaionToDb(SmartPresentationDbModel file)
         {
-            using (var connection = Open())
-            using (var command = Command(connection,
-                "INSERT OR REPLACE INTO presentation (sid, name, group_id, book_id, menu_id, update_time, unzip_path, size, app_version, is_synchro, resource, resource_md5) VALUES ($0, $1, $2, $3, $4, $5, $6, $7, $8, $9, $10, $11)",
+            Execute("INSERT OR REPLACE INTO presentation (sid, name, group_id, book_id, menu_id, update_time, unzip_path, size, app_version, is_synchro, resource, resource_md5) VALUES ($0, $1, $2, $3, $4, $5, $6, $7, $8, $9, $10, $11)",
                 file.sid, file.name, file.group_id, file.book_id, file.menu_id, file.update_time, file.unzip_path, file.size, file.app_version, file.is_synchro,
-                file.resource == null ? null : JsonConvert.SerializeObject(file.resource), file.resource_md5))
-            {
-                command.ExecuteNonQuery();
-            }
+                file.resource == null ? null : JsonConvert.SerializeObject(file.resource), file.resource_md5);
         }
 
         public void DeletePresentaionFromDb(string sid)
         {
-            using (var connection = Open())
-            using (var command = Command(connection, "DELETE FROM presentation WHERE sid = $0", sid))
-            {
-                command.ExecuteNonQuery();
-            }
+            Execute("DELETE FROM presentation WHERE sid = $0", sid);
         }
 
         #endregion

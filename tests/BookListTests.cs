@@ -152,15 +152,19 @@ namespace DalviTra.Tests
         {
             var book = NewBook("待编辑", 4);
             var create = SmartBookCreateVM.Instance;
-
-            create.ShowWithEdit(book);
+            OpenBook(book).EditInfoClick.Execute(null);
             Assert.Equal("待编辑", create.Name);
             Assert.Equal("5", create.GradeSelect.Id);
             Assert.Same(create.DefaultCoverList[0], create.DefaultCoverSelect);
 
+            create.CheckCoverCommand.Execute(create.DefaultCoverList[0]);
+            create.OkCommand.Execute(null);
+            Assert.Equal("请选择课程封面", TipManager.Content);
+            create.CheckCoverCommand.Execute(create.DefaultCoverList[1]);
             create.Name = "已编辑";
             create.OkCommand.Execute(null);
             WaitFor(() => !create.IsShow);
+            Assert.Equal("编辑成功", TipManager.Content);
             Assert.Contains("已编辑", Server("book/list", "{\"group_id\":0}"));
             Assert.Equal("已编辑", new PresentationDbCommand(List).QueryBookById(book.id).book_name);
         }
