@@ -89,7 +89,6 @@ namespace DalviTra
             {
                 var saved = data.GetData<SmartBookDbModel>();
                 book.id = saved.id;
-                book.update_time = saved.update_time;
                 book.menus = saved.menus;
                 dbCommand.SaveBook(book);
                 finish?.Invoke(true, msg);
@@ -100,7 +99,6 @@ namespace DalviTra
         {
             HttpHelper.Post(HttpParam.EditBook(book), (msg, data) =>
             {
-                book.update_time = data.GetData<SmartBookDbModel>().update_time;
                 dbCommand.SaveBook(book);
                 finish?.Invoke(true);
             }, msg => finish?.Invoke(false));

@@ -233,6 +233,9 @@ namespace DalviTra.Tests
                 Assert.Equal("page.txt", zip.Entries.Single().FullName);
             WaitFor(() => progress.Contains("课程导出完成"));
             Assert.Contains("正在导出课程，请等待...100%", progress);
+
+            List.ExportMenu(book.menus.ToList(), root);
+            WaitFor(() => File.Exists(root + "\\" + menu.name + "(1)\\" + "导出课件.qj"));
         }
 
         [Fact]
