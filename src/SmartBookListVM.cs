@@ -482,6 +482,11 @@ namespace DalviTra
         /// </summary>
         public void ExportMenu(List<CoursewareBookMenu> menus, string path, Action action = null)
         {
+            ExportMenu(menus, path, action, true);
+        }
+
+        void ExportMenu(List<CoursewareBookMenu> menus, string path, Action action, bool start)
+        {
             // isCancel is shared by the whole export run. Once it is set, every level of the
             // recursive walk stops queuing.
             if (isCancel)
@@ -526,16 +531,19 @@ namespace DalviTra
                     exportFileList.Add(courseware, filePath);
                 }
 
-                // Submenus are walked depth first into their own subfolder. Each nested call also
-                // updates FileCount and calls ExportFile when it ends.
+                // Submenus are walked depth first into their own subfolder. Nested calls only make
+                // their folders and queue their files; the outermost call starts the export.
                 if (item.menus != null && item.menus.Count > 0)
                 {
-                    ExportMenu(item.menus.ToList(), path1);
+                    ExportMenu(item.menus.ToList(), path1, null, false);
                 }
             }
 
-            FileCount = exportFileList.Count;
-            ExportFile();
+            if (start)
+            {
+                FileCount = exportFileList.Count;
+                ExportFile();
+            }
         }
 
         bool isCancel;
@@ -579,7 +587,7 @@ namespace DalviTra
 
                          // Progress is a whole percentage truncated toward zero, for example 3 of
                          // 8 files done gives (int)(3 / 8.0 * 100) = 37. FileCount is the size of
-                         // the queue when the last ExportMenu call finished, so it is the divisor
+                         // the queue when the outermost ExportMenu call finished, so it is the divisor
                          // for every file.
                          MessengerHelper.Send(HomeEvents.PRESENTATION_EXPORT_VIEW_PROGRESS, (int)((double)CompleteFileCount / (double)FileCount * 100));
                          exportFileList.Remove(file);

@@ -211,8 +211,12 @@ namespace DalviTra.Tests
         {
             var book = NewBook("导出的书");
             var file = NewCourseware(book, "导出课件");
+            var childFile = NewCourseware(book, "子目录课件");
             var menu = book.menus[0];
+            var child = new CoursewareBookMenu { name = "子目录", CurrentNode = 1 };
+            menu.menus.Add(child);
             menu.files.Add(file);
+            child.files.Add(childFile);
             string root = Path.Combine(AppSettings.DataFolder, "export");
             Directory.CreateDirectory(root);
             var progress = new List<string>();
@@ -226,16 +230,22 @@ namespace DalviTra.Tests
             List.CompleteFileCount = 0;
             List.ExportMenu(book.menus.ToList(), root);
 
-            WaitFor(() => List.CompleteFileCount == 1);
+            WaitFor(() => progress.Contains("课程导出完成"));
             string qj = root + "\\" + menu.name + "\\" + "导出课件.qj";
-            WaitFor(() => File.Exists(qj));
             using (var zip = System.IO.Compression.ZipFile.OpenRead(qj))
                 Assert.Equal("page.txt", zip.Entries.Single().FullName);
-            WaitFor(() => progress.Contains("课程导出完成"));
+            Assert.True(File.Exists(root + "\\" + menu.name + "\\子目录\\子目录课件.qj"));
             Assert.Contains("正在导出课程，请等待...100%", progress);
 
+            List.CompleteFileCount = 0;
             List.ExportMenu(book.menus.ToList(), root);
-            WaitFor(() => File.Exists(root + "\\" + menu.name + "(1)\\" + "导出课件.qj"));
+            WaitFor(() => progress.Count(p => p == "课程导出完成") == 2);
+            Assert.True(File.Exists(root + "\\" + menu.name + "(1)\\子目录\\子目录课件.qj"));
+            Thread.Sleep(200);
+            Assert.Equal(2, List.FileCount);
+            Assert.Equal(List.FileCount, List.CompleteFileCount);
+            Assert.DoesNotContain(progress, p => p.EndsWith("%") && int.Parse(p.Substring(p.LastIndexOf('.') + 1).TrimEnd('%')) > 100);
+            Assert.Equal("课程导出完成", progress.Last());
         }
 
         [Fact]
