@@ -49,12 +49,13 @@ namespace DalviTra
         public static TreeViewItem GetParent(TreeViewItem item)
         {
             DependencyObject parent = VisualTreeHelper.GetParent(item);
-            while (!(parent is TreeViewItem || parent is TreeView))
+            while (parent != null && !(parent is TreeViewItem || parent is TreeView))
             {
                 //用可视化树
                 parent = VisualTreeHelper.GetParent(parent);
             }
-            // Null when the nearest stop is the TreeView itself, which ends the depth recursion.
+            // Null when the nearest stop is the TreeView itself, or the item is not under a tree
+            // view, which ends the depth recursion.
             return parent as TreeViewItem;
         }
     }

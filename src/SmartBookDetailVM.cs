@@ -179,6 +179,8 @@ namespace DalviTra
                                 {
                                     CreateSmartPresentation(name, Book.id, MenuSelect, IfEmbed, (model) =>
                                     {
+                                        if (model == null)
+                                            return;
                                         //添加本地数据
                                         Book.SetFiles(new List<ICoursewareFile> { model });
 
@@ -395,20 +397,20 @@ namespace DalviTra
 
                 CoursewareSyncManager syncManager = new CoursewareSyncManager(this);
                 int cnt = 0;
+                int done = 0;
                 //删除
                 for (int i = 0; i < selectList.Count; i++)
                 {
                     var smartPresentationDbModel = selectList[i];
-                    int current = i;
                     syncManager.SyncRecycle(smartPresentationDbModel, (success) =>
                     {
+                        done++;
                         if (success)
                         {
                             cnt++;
-                            // Completion is judged by the index of the callback, not by how many
-                            // finished, so it relies on callbacks arriving in order; a failure
-                            // shows the running count but does not hide the loading view.
-                            if (current >= total - 1)
+                            // Completion is judged by how many callbacks have come back, in any
+                            // order; failures are reported once all have.
+                            if (cnt >= total)
                             {
                                 LoadingManager.Hide();
                                 TipManager.Tips("删除完成");
@@ -417,8 +419,9 @@ namespace DalviTra
                             // A file leaves the tree only after the server recycle succeeds.
                             Book.DeleteFile(smartPresentationDbModel);
                         }
-                        else
+                        if (done >= total && cnt < total)
                         {
+                            LoadingManager.Hide();
                             TipManager.Tips(string.Format("删除失败,成功[{0}]个,失败:{1}个", cnt, total - cnt));
                         }
                     });
@@ -513,8 +516,8 @@ namespace DalviTra
                 syncHelper.UpdateCourseware(file, (a) =>
                 {
                     file.RefreshShow();
-                    // A file with no local unzip path after the update is skipped without changing
-                    // the counts.
+                    // A file with no local unzip path after the update is skipped and left out of
+                    // the total.
                     if (!string.IsNullOrEmpty(file.unzip_path))
                     {
                         string name = file.name;
@@ -551,6 +554,14 @@ namespace DalviTra
                                 });
                             }
                         });
+                    }
+                    else
+                    {
+                        total--;
+                        if (success_cnt == total)
+                        {
+                            LoadingManager.HideDelay($"全部课件导出完成:{success_cnt}/{total}");
+                        }
                     }
                 });
             }
@@ -848,8 +859,8 @@ namespace DalviTra
             file.menu_id = MenuSelect.id;
             dbCommand.UpdatePresentaionToDb(file);
             
-            // In embedded mode this method shows no loading or error messages and reports a
-            // failure by passing null to the callback.
+            // In embedded mode this method shows no loading or error messages; either way a
+            // failure passes null to the callback.
             if (!IfEmbed)
             {
                 LoadingManager.Show("正在添加课件...", time: 15);
@@ -873,10 +884,7 @@ namespace DalviTra
                     {
                         TipManager.Tips("课件创建失败，请重试...");
                     }
-                    else
-                    {
-                        finishCallback?.Invoke(null);
-                    }
+                    finishCallback?.Invoke(null);
                 }
             });
         }
@@ -1340,7 +1348,11 @@ namespace DalviTra
                                 finish?.Invoke(model, model?.menu_id);
                             });
                         }
-
+                        else
+                        {
+                            // A cancelled rename reports no file, so the import goes on.
+                            finish?.Invoke(null, null);
+                        }
                     });
                 }, path);
             }
@@ -1352,8 +1364,8 @@ namespace DalviTra
             {
                 if (model != null)
                 {
-                    // The file appears in the tree before unzipping; if unzipping fails it stays
-                    // listed and the import reports a failure.
+                    // The file appears in the tree before unzipping; if unzipping fails it is taken
+                    // out again, recycled on the server, and the import reports a failure.
                     Book.SetFiles(new List<ICoursewareFile> { model });
                     //解压课件
                     if (OpenPresentationManager.Instance.UnzipQjFile(this, path,
@@ -1376,7 +1388,8 @@ namespace DalviTra
                     }
                     else
                     {
-                        finish?.Invoke(false, menu_id);
+                        Book.DeleteFile(model);
+                        new CoursewareSyncManager(this).SyncRecycle(model, recycled => finish?.Invoke(false, menu_id));
                     }
                 }
                 else
@@ -1397,7 +1410,7 @@ namespace DalviTra
                 if (model != null)
                 {
                     // As with .qj imports, the file is listed before parsing, and a parse failure
-                    // leaves it in place.
+                    // takes it out again and recycles it on the server.
                     Book.SetFiles(new List<ICoursewareFile> { model });
                     //解析PPT
                     PPTParseVM.Instance.ParsePPT(pptPath, model.unzip_path, (ifSuccess) =>
@@ -1417,7 +1430,8 @@ namespace DalviTra
                         }
                         else
                         {
-                            finish?.Invoke(false, menu_id);
+                            Book.DeleteFile(model);
+                            new CoursewareSyncManager(this).SyncRecycle(model, recycled => finish?.Invoke(false, menu_id));
                         }
                     });
                 }
@@ -1462,8 +1476,11 @@ namespace DalviTra
             }
             else
             {
-                // Outside tool mode a single click does nothing and only a double click opens the
-                // file.
+                // Outside tool mode a single click does nothing and only a double click on the same
+                // file opens it.
+                if (lastClickTimeId != file.sid)
+                    lastClickTime = 0;
+                lastClickTimeId = file.sid;
                 if (ClickHelper.IsDoubleClick(ref lastClickTime))
                 {
                     OpenCourseware(file);

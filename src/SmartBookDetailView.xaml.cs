@@ -55,11 +55,12 @@ namespace DalviTra
             {
                 // Focusable only for the duration of the click, so the item can take focus, then
                 // is reset.
+                bool wasSelected = treeViewItem.IsSelected;
                 treeViewItem.Focusable = true;
                 treeViewItem.Focus();
-                // A click on an item that is already selected toggles expansion, while the first
-                // click only selects.
-                if (treeViewItem.IsSelected)
+                // A click on an item that was already selected before the focus toggles expansion,
+                // while the first click only selects.
+                if (wasSelected)
                 {
                     treeViewItem.IsExpanded = !treeViewItem.IsExpanded;
                 }

@@ -24,9 +24,9 @@ namespace DalviTra
             // card. A new card is built only when none survive.
             for (int i = weakReferences.Count - 1; i >= 0; i--)
             {
-                if (weakReferences[i].Target != null)
+                SmartBookItemView view = (weakReferences[i].Target as SmartBookItemView);
+                if (view != null)
                 {
-                    SmartBookItemView view = (weakReferences[i].Target as SmartBookItemView);
                     weakReferences.RemoveAt(i);
                     return view;
                 }

@@ -263,7 +263,7 @@ namespace DalviTra
                         {
                             SmartCourseEditionModel model = msg.data as SmartCourseEditionModel;
                             // CurrentIndex 0 is a subject selection. It replaces the grade list
-                            // and clears the versions that belonged to the previous subject.
+                            // and drops the versions that belonged to the previous subject.
                             // CurrentIndex 1 is a grade selection and fills the versions.
                             if (model.CurrentIndex == 0)
                             {
@@ -271,7 +271,7 @@ namespace DalviTra
                                 GradeCount = model.ChildModels.Count;
                                 SelectSubjectIndex = model.CourseIndex;
                                 VersionCount = 0;
-                                VersionSoure?.Clear();
+                                VersionSoure = null;
                             }
                             else if (model.CurrentIndex == 1)
                             {

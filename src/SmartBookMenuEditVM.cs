@@ -200,7 +200,10 @@ namespace DalviTra
                 {
                     if (bookMenu.menus.Count > 0)
                     {
-                        return CurrentDeleteMenusHaveFile(bookMenu.menus, listBookMenu);
+                        if (CurrentDeleteMenusHaveFile(bookMenu.menus, listBookMenu))
+                        {
+                            return true;
+                        }
                     }
                     else if (listBookMenu.id == bookMenu.id)
                     {
@@ -216,11 +219,14 @@ namespace DalviTra
                     {
                         if (menu.menus.Count > 0)
                         {
-                            return CurrentDeleteMenusHaveFile(menu.menus, bookMenu);
+                            if (CurrentDeleteMenusHaveFile(menu.menus, bookMenu))
+                            {
+                                return true;
+                            }
                         }
-                        else if (listBookMenu.id == menu.id)
+                        else if (bookMenu.id == menu.id && menu.files.Count > 0)
                         {
-                            return menu.files.Count > 0;
+                            return true;
                         }
                     }
                 }
@@ -402,7 +408,7 @@ namespace DalviTra
                     else
                     {
                         //异级添加
-                        bool isParent = FromDataIsParent(fromdata, todata.id);
+                        bool isParent = FromDataIsParent(fromdata, todata.LocalId);
                         if (isParent)
                         {
                             TipManager.Tips("父级不允许添加到他的子项中...");
@@ -443,15 +449,14 @@ namespace DalviTra
                             var toParentNode = ParentNode(CurrentBookMenusbook, toData2.LocalId);
                             if (toParentNode != null)
                             {
-                                var toIndex1 = toParentNode.menus.IndexOf(toData2) == -1 ? 0 : toParentNode.menus.IndexOf(toData2);
-                                // The dragged entry goes into the target's parent. The index is
-                                // the parent's position among its own siblings, falling back to 0
-                                // when it is not found.
+                                var toIndex1 = toData2.menus.IndexOf(todata) == -1 ? 0 : toData2.menus.IndexOf(todata);
+                                // The dragged entry goes into the target's parent, just before the
+                                // target, falling back to 0 when the target is not found.
                                 toData2.menus.Insert(toIndex1, fromdata);
                             }
                             else
                             {
-                                var toIndex1 = CurrentBookMenusbook.IndexOf(toData2) == -1 ? 0 : CurrentBookMenusbook.IndexOf(toData2);
+                                var toIndex1 = toData2.menus.IndexOf(todata) == -1 ? 0 : toData2.menus.IndexOf(todata);
                                 toData2.menus.Insert(toIndex1, fromdata);
                             }
 
@@ -545,7 +550,7 @@ namespace DalviTra
                     }
                     else
                     {
-                        bool isParent = FromDataIsParent(fromdata, todata.id);
+                        bool isParent = FromDataIsParent(fromdata, todata.LocalId);
                         if (isParent)
                         {
                             TipManager.Tips("父级不允许添加到他的子项中...");
@@ -627,7 +632,7 @@ namespace DalviTra
 
                         // The parent sits at root level. The entry is lifted to the root list,
                         // placed just before its old parent, and given parent_id 0.
-                        if (toParentData2 == todata)
+                        if (toParentData2 == null)
                         {
                             fromdata.parent_id = 0;
                             toParentData.menus.Remove(fromdata);
@@ -836,7 +841,7 @@ namespace DalviTra
         {
             foreach (var item in fromdata.menus)
             {
-                if (item.id == id)
+                if (item.LocalId == id)
                 {
                     return true;
                 }

@@ -201,9 +201,8 @@ namespace DalviTra
 
         private void CopyCourseware()
         {
-            // MenuSelect is rarely null because Show sets a placeholder; a placeholder with an
-            // empty id passes this check.
-            if (MenuSelect == null)
+            // An empty placeholder menu from Show counts as no selection.
+            if (MenuSelect == null || ( MenuSelect != null && string.IsNullOrEmpty(MenuSelect.id) ))
             {
                 TipManager.Tips("请选择要复制到的目录");
                 return;

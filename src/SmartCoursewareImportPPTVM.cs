@@ -245,8 +245,8 @@ namespace DalviTra
             {
                 if (model != null)
                 {
-                    // The new file is attached to the book before parsing, so it is already listed
-                    // if parsing fails.
+                    // The new file is attached to the book before parsing; if parsing fails it is
+                    // taken out again and recycled on the server.
                     Book.SetFiles(new List<ICoursewareFile>() { model });
 
                     PPTParseVM.Instance.ParsePPT(pptPath, model.unzip_path, (bool ifSuccess) =>
@@ -269,7 +269,8 @@ namespace DalviTra
                         }
                         else
                         {
-                            finish?.Invoke(false, menu_id);
+                            Book.DeleteFile(model);
+                            new CoursewareSyncManager(this).SyncRecycle(model, recycled => finish?.Invoke(false, menu_id));
                         }
                     });
                 }
@@ -318,8 +319,7 @@ namespace DalviTra
                      {
                          SmartBookDetailVM.Instance.ShowDialogReName(Name, (bool result, string name) =>
                          {
-                             // If the rename is cancelled, finish is never called and the caller
-                             // waits without a result.
+                             // A cancelled rename reports no file, so the caller is not left waiting.
                              if (result)
                              {
                                  SmartBookDetailVM.Instance.CreateSmartPresentation(name, Book.id, MenuSelect, IfEmbed, ( model ) =>
@@ -328,6 +328,10 @@ namespace DalviTra
                                      // chapter id along with it.
                                      finish?.Invoke(model, model?.menu_id);
                                  });
+                             }
+                             else
+                             {
+                                 finish?.Invoke(null, null);
                              }
                          });
                      },

@@ -141,7 +141,8 @@ namespace DalviTra
         }
         private void MoveCourseware()
         {
-            if (MenuSelect == null)
+            // An empty placeholder menu from Show counts as no selection.
+            if (MenuSelect == null || ( MenuSelect != null && string.IsNullOrEmpty(MenuSelect.id) ))
             {
                 TipManager.Tips("请选择要移动到的目录");
                 return;

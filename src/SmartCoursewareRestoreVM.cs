@@ -263,7 +263,7 @@ namespace DalviTra
               // The target tree is fetched for the selected book cast to SmartBookDbModel. A book
               // of another ICoursewareBook type reaches GetBookInfo's request as null.
               // ShowTreeView is set before the reply, so the tree view shows whatever menus were
-              // loaded earlier until the new ones arrive.
+              // loaded earlier until the new ones arrive; a failed request clears them.
               HttpHelper.Post(HttpParam.GetBookCatalogInfo(SelectedCoursewareBook as SmartBookDbModel), (catamsg, catadata) =>
               {
                   // Setting null first raises a change with an empty value before the new
@@ -274,7 +274,7 @@ namespace DalviTra
                   // Any target chosen in a previous tree is cleared, so Restore needs a fresh pick
                   // from the new menus.
                   SelectedCoursewareBookMenu = null;
-              }, (errorMsg) => { }, false, true);
+              }, (errorMsg) => { CoursewareBookMenus = null; }, false, true);
         }
         // 退回命令
         void BackStepCommandProc()

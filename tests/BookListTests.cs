@@ -82,6 +82,11 @@ namespace DalviTra.Tests
             Assert.Same(versions, List.VersionSoure);
             Assert.Equal(1, List.VersionCount);
             Assert.Equal(1, List.SelectGradeIndex);
+
+            // Another subject drops the versions but keeps the grade's own list.
+            MessengerHelper.Send(SmartBlockEvents.SECOND_LEVEL_CURRICULUM_SELECTED, new SmartCourseEditionModel { CurrentIndex = 0, ChildModels = grades });
+            Assert.Equal(0, List.VersionCount);
+            Assert.Single(versions);
         }
 
         [Fact]

@@ -24,6 +24,16 @@ namespace DalviTra.Tests
             return book;
         }
 
+        /// <summary>
+        /// A new courseware under the first child menu, shown in the page's tree.
+        /// </summary>
+        private static SmartPresentationDbModel FileInFirstChildMenu(SmartBookDbModel book)
+        {
+            Result<SmartPresentationDbModel>(done => Page.CreateSmartPresentation("子目录里的", book.id, book.menus[0].menus[0], true, done));
+            Page.RefreshDbCoursewareList();
+            return Files(book.menus[0].menus[0]).Single();
+        }
+
         private static SmartPresentationDbModel[] Files(CoursewareBookMenu menu)
         {
             return menu.files.Cast<SmartPresentationDbModel>().ToArray();
@@ -142,6 +152,22 @@ namespace DalviTra.Tests
             Assert.Equal("qj", File.ReadAllText(Path.Combine(files.Single(f => f.name == "拖入课件").unzip_path, "page.txt")));
             Assert.True(File.Exists(Path.Combine(files.Single(f => f.name == "拖入幻灯片").unzip_path, "拖入幻灯片.ppt")));
             Assert.All(files, f => Assert.Equal(1, f.is_synchro));
+
+            // A cancelled rename and a failed server add each end the import.
+            MessengerHelper.Send(HomeEvents.PptImportWhenOpen, new[] { qj });
+            WaitFor(() => create.IsShow);
+            create.PreviewMouseDownCommand.Execute(book.menus[1]);
+            create.OkCommand.Execute(null);
+            SmallFilletDialogVM.Instance.CancelCommand.Execute(null);
+            WaitFor(() => LoadingVM.Instance.Content == "导入完成");
+            Server("book/recycle", "{\"id\":\"" + book.id + "\"}");
+            MessengerHelper.Send(HomeEvents.PptImportWhenOpen, new[] { Path.Combine(folder, "已不在.qj") });
+            WaitFor(() => create.IsShow);
+            create.Name = "已不在";
+            create.PreviewMouseDownCommand.Execute(book.menus[1]);
+            create.OkCommand.Execute(null);
+            WaitFor(() => LoadingVM.Instance.Content == "导入完成");
+            Assert.Equal(2, book.menus[1].files.Count);
         }
 
         [Fact]
@@ -225,6 +251,17 @@ namespace DalviTra.Tests
             SmallFilletDialogVM.Instance.OkCommand.Execute(null);
             WaitFor(() => book.menus[0].files.Count == 0);
             Assert.DoesNotContain("\"sid\"", Server("courseware/list", "{\"book_id\":\"" + book.id + "\"}"));
+
+            // One of two already gone on the server: the loading view closes once both report.
+            NewCourseware(book, "删得掉的");
+            var gone = NewCourseware(book, "服务器已删的");
+            Server("courseware/recycle", "{\"sid\":\"" + gone.sid + "\"}");
+            Page.RefreshDbCoursewareList();
+            Page.IsSelectedAll = true;
+            Page.DeleteClick.Execute(null);
+            SmallFilletDialogVM.Instance.OkCommand.Execute(null);
+            WaitFor(() => !LoadingVM.Instance.IsShow);
+            Assert.Equal("删除失败,成功[1]个,失败:1个", TipManager.Content);
         }
 
         [Fact]
@@ -247,12 +284,19 @@ namespace DalviTra.Tests
             WaitFor(() => Files(book.menus[1]).Any(f => f.sid == file.sid));
             Assert.Empty(book.menus[0].files);
             Assert.Contains(book.menus[1].id, Server("courseware/list", "{\"book_id\":\"" + book.id + "\"}"));
+
+            // A file in a child menu, which the dialog does not list, starts with no menu picked.
+            FileInFirstChildMenu(book).IsSelect = true;
+            Page.MoveClick.Execute(null);
+            move.OkCommand.Execute(null);
+            Assert.Equal("请选择要移动到的目录", TipManager.Content);
+            Assert.True(move.IsShow);
         }
 
         [Fact]
         public void CopyAddsNewCoursewareWithAnUnusedNameReusingUploadedResources()
         {
-            var book = NewBook("复制课件的书");
+            var book = BookWithTwoMenus("复制课件的书");
             var source = NewCourseware(book, "原课件");
             Assert.True(Result<bool>(done => new CoursewareSyncManager(Page).SyncChange(source, done)));
             OpenBook(book);
@@ -270,6 +314,12 @@ namespace DalviTra.Tests
             Assert.Equal(source.resource.Select(r => r.url), copied.resource.Select(r => r.url));
             Assert.Equal("课件内容", File.ReadAllText(Path.Combine(copied.unzip_path, "page.txt")));
             Assert.Equal("复制成功,1/1", TipManager.Content);
+
+            FileInFirstChildMenu(book).IsSelect = true;
+            Page.CopyClick.Execute(null);
+            copy.OkCommand.Execute(null);
+            Assert.Equal("请选择要复制到的目录", TipManager.Content);
+            Assert.True(copy.IsShow);
         }
 
         [Fact]

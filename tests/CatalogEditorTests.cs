@@ -55,6 +55,28 @@ namespace DalviTra.Tests
         }
 
         [Fact]
+        public void DeletingAMenuWarnsOfCoursewareInItOrItsChildrenUnderAnyRoot()
+        {
+            var child = new CoursewareBookMenu { id = "4", name = "第二节", LocalId = "d" };
+            child.files.Add(new SmartPresentationDbModel { sid = "子目录课件", menu_id = "4" });
+            var book = new SmartBookDbModel { id = "删除提醒", menus = new ObservableCollection<CoursewareBookMenu>
+            {
+                new CoursewareBookMenu { id = "1", name = "第一单元", LocalId = "a", menus = new ObservableCollection<CoursewareBookMenu> { new CoursewareBookMenu { id = "2", name = "第一节", LocalId = "b" } } },
+                new CoursewareBookMenu { id = "3", name = "第二单元", LocalId = "c", menus = new ObservableCollection<CoursewareBookMenu> { child } }
+            } };
+
+            foreach (var delete in new System.Func<CoursewareBookMenu>[] { () => Editor.CurrentBookMenusbook[1].menus[0], () => Editor.CurrentBookMenusbook[1] })
+            {
+                Editor.Show(book, null);
+                Editor.ClickTreeItemDeleteCommand.Execute(delete());
+                Editor.OkCommand.Execute(null);
+                Assert.Equal("更改后该目录下课件也会一并被更改，将无法恢复。", SmallFilletDialogVM.Instance.Content);
+                SmallFilletDialogVM.Instance.CancelCommand.Execute(null);
+            }
+            Editor.CancelCommand.Execute(null);
+        }
+
+        [Fact]
         public void OkRefusesDuplicateNamesThenSavesWithDeletedMenusAndReloads()
         {
             var book = NewBook("编辑目录的书");

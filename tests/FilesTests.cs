@@ -17,15 +17,18 @@ namespace DalviTra.Tests
             var book = NewBook("导入失败的书");
             OpenBook(book);
             var import = SmartCoursewareImportPPTVM.Instance;
+            int removed = 0;
+            book.menus[0].files.CollectionChanged += (sender, e) => removed += e.OldItems?.Count ?? 0;
             import.Show(book, Path.Combine(AppSettings.DataFolder, "不存在.pptx"));
             import.PreviewMouseDownCommand.Execute(book.menus[0]);
             import.OkCommand.Execute(null);
 
-            WaitFor(() => book.menus[0].files.Count == 1);
-            System.Threading.Thread.Sleep(300);
+            // The half-made lesson leaves the book, the local database and the server.
+            WaitFor(() => removed == 1 && new PresentationDbCommand(import).QueryPresentationByBookId(book.id).Count == 0);
             Assert.True(import.IsShow);
             Assert.NotEqual("导入成功", TipManager.Content);
-            Assert.Equal(0, ((SmartPresentationDbModel)book.menus[0].files[0]).is_synchro);
+            Assert.Empty(book.menus[0].files);
+            Assert.DoesNotContain("\"sid\"", Server("courseware/list", "{\"book_id\":\"" + book.id + "\"}"));
             import.CancelCommand.Execute(null);
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -33,7 +34,41 @@ namespace DalviTra.Tests
             AppSettings.PresentationArgs = "\"" + Path.Combine(AppContext.BaseDirectory, "PresentationProgram.dll") + "\" \"{0}\"";
             AppSettings.UserId = 7;
             AppSettings.UserName = "测试老师";
+            SynchronizationContext.SetSynchronizationContext(new UIThreadContext());
             new HomeTabSmart().RefreshShow();
+            SynchronizationContext.SetSynchronizationContext(null);
+        }
+
+        /// <summary>
+        /// The program's UI thread: the view models take it as theirs, so their callbacks run one after another.
+        /// </summary>
+        private class UIThreadContext : SynchronizationContext
+        {
+            private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+
+            public UIThreadContext()
+            {
+                new Thread(() =>
+                {
+                    SetSynchronizationContext(this);
+                    foreach (var action in queue.GetConsumingEnumerable())
+                    {
+                        try
+                        {
+                            action();
+                        }
+                        catch (Exception e)
+                        {
+                            Console.WriteLine(e);
+                        }
+                    }
+                }) { IsBackground = true }.Start();
+            }
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                queue.Add(() => d(state));
+            }
         }
 
         public void Dispose()
