@@ -85,7 +85,7 @@ namespace DalviTra
         public SmartBookMenuEditVM()
         {
             _questioncontent = string.Empty;
-            _questionconteng2 = string.Empty;
+            _questionDetail = string.Empty;
             _currentTipsContent = string.Empty;
             Register(new List<Object>()
             {
@@ -149,7 +149,7 @@ namespace DalviTra
 
 
         private string _questioncontent;
-        private string _questionconteng2;
+        private string _questionDetail;
 
         private static ContentPresenter currentDragObject => CustomDragDropHelper.currentDragObject as ContentPresenter;
 
@@ -351,31 +351,31 @@ namespace DalviTra
                     }
                     CoursewareBookMenu fromdata = (CoursewareBookMenu)currentDragObject.Tag;
 
-                    var fromData2 = ParentNode(CurrentBookMenusbook, fromdata.LocalId);
-                    var toData2 = ParentNode(CurrentBookMenusbook, todata.LocalId);
+                    var fromParent = ParentNode(CurrentBookMenusbook, fromdata.LocalId);
+                    var toParent = ParentNode(CurrentBookMenusbook, todata.LocalId);
 
-                    if (toData2 == fromData2)
+                    if (toParent == fromParent)
                     {
                         //同级添加
-                        if (fromData2 == null)
+                        if (fromParent == null)
                         {
                             //最根添加
-                            int toIndex1 = CurrentBookMenusbook.IndexOf(todata);
-                            int fromIndex2 = CurrentBookMenusbook.IndexOf(fromdata);
+                            int toIndex = CurrentBookMenusbook.IndexOf(todata);
+                            int fromIndex = CurrentBookMenusbook.IndexOf(fromdata);
                             CurrentBookMenusbook.Remove(fromdata);
                             // The dragged entry is removed before it is inserted, so a target that
                             // sat after it has moved down by one. For example, with from at 1 and
                             // to at 3, the target is now at 2, and inserting at 2 places the entry
                             // just above it.
-                            if (toIndex1 > fromIndex2)
+                            if (toIndex > fromIndex)
                             {
                                 // The target shifted down one after the removal, so inserting at
-                                // toIndex1 - 1 lands just before it.
-                                CurrentBookMenusbook.Insert(toIndex1 - 1, fromdata);
+                                // toIndex - 1 lands just before it.
+                                CurrentBookMenusbook.Insert(toIndex - 1, fromdata);
                             }
                             else
                             {
-                                CurrentBookMenusbook.Insert(toIndex1, fromdata);
+                                CurrentBookMenusbook.Insert(toIndex, fromdata);
                             }
 
                             foreach (var item in CurrentBookMenusbook)
@@ -388,18 +388,18 @@ namespace DalviTra
                         }
                         else
                         {
-                            int toIndex1 = fromData2.menus.IndexOf(todata);
-                            int fromIndex2 = fromData2.menus.IndexOf(fromdata);
-                            toData2.menus.Remove(fromdata);
-                            if (toIndex1 > fromIndex2)
+                            int toIndex = fromParent.menus.IndexOf(todata);
+                            int fromIndex = fromParent.menus.IndexOf(fromdata);
+                            toParent.menus.Remove(fromdata);
+                            if (toIndex > fromIndex)
                             {
-                                toData2.menus.Insert(toIndex1 - 1, fromdata);
+                                toParent.menus.Insert(toIndex - 1, fromdata);
                             }
                             else
                             {
-                                toData2.menus.Insert(toIndex1, fromdata);
+                                toParent.menus.Insert(toIndex, fromdata);
                             }
-                            foreach (var item in toData2.menus)
+                            foreach (var item in toParent.menus)
                             {
                                 item.UpdateType = item.id == "0" ? 1 : 2;
                             }
@@ -416,26 +416,26 @@ namespace DalviTra
                         }
 
                         fromdata.UpdateType = fromdata.id == "0" ? 1 : 2;
-                        if (fromData2 == null)
+                        if (fromParent == null)
                         {
                             //删除本级项
                             CurrentBookMenusbook.Remove(fromdata);
                         }
                         else
                         {
-                            if (toData2 == null)
+                            if (toParent == null)
                             {
-                                fromData2?.menus.Remove(fromdata);
+                                fromParent?.menus.Remove(fromdata);
                             }
                             else
                             {
-                                fromData2?.menus.Remove(fromdata);
+                                fromParent?.menus.Remove(fromdata);
                             }
                         }
 
                         // When the target is at root level, the dragged entry goes to the top of
                         // the root list rather than beside the target.
-                        if (toData2 == null)
+                        if (toParent == null)
                         {
                             //添加到同级
                             CurrentBookMenusbook.Insert(0, fromdata);
@@ -446,21 +446,21 @@ namespace DalviTra
                         }
                         else
                         {
-                            var toParentNode = ParentNode(CurrentBookMenusbook, toData2.LocalId);
+                            var toParentNode = ParentNode(CurrentBookMenusbook, toParent.LocalId);
                             if (toParentNode != null)
                             {
-                                var toIndex1 = toData2.menus.IndexOf(todata) == -1 ? 0 : toData2.menus.IndexOf(todata);
+                                var toIndex = toParent.menus.IndexOf(todata) == -1 ? 0 : toParent.menus.IndexOf(todata);
                                 // The dragged entry goes into the target's parent, just before the
                                 // target, falling back to 0 when the target is not found.
-                                toData2.menus.Insert(toIndex1, fromdata);
+                                toParent.menus.Insert(toIndex, fromdata);
                             }
                             else
                             {
-                                var toIndex1 = toData2.menus.IndexOf(todata) == -1 ? 0 : toData2.menus.IndexOf(todata);
-                                toData2.menus.Insert(toIndex1, fromdata);
+                                var toIndex = toParent.menus.IndexOf(todata) == -1 ? 0 : toParent.menus.IndexOf(todata);
+                                toParent.menus.Insert(toIndex, fromdata);
                             }
 
-                            foreach (var data in toData2.menus)
+                            foreach (var data in toParent.menus)
                             {
                                 data.UpdateType = data.id == "0" ? 1 : 2;
                             }
@@ -488,29 +488,29 @@ namespace DalviTra
                     }
                     CoursewareBookMenu fromdata = (CoursewareBookMenu)currentDragObject.Tag;
 
-                    var fromData2 = ParentNode(CurrentBookMenusbook, fromdata.LocalId);
-                    var toData2 = ParentNode(CurrentBookMenusbook, todata.LocalId);
+                    var fromParent = ParentNode(CurrentBookMenusbook, fromdata.LocalId);
+                    var toParent = ParentNode(CurrentBookMenusbook, todata.LocalId);
 
-                    if (toData2 == fromData2)
+                    if (toParent == fromParent)
                     {
                         //同级添加
-                        if (fromData2 == null && toData2 == null)
+                        if (fromParent == null && toParent == null)
                         {
-                            int toIndex1 = CurrentBookMenusbook.IndexOf(todata);
-                            int fromIndex2 = CurrentBookMenusbook.IndexOf(fromdata);
+                            int toIndex = CurrentBookMenusbook.IndexOf(todata);
+                            int fromIndex = CurrentBookMenusbook.IndexOf(fromdata);
 
                             CurrentBookMenusbook.Remove(fromdata);
                             // Dropping on the lower half places the entry after the target. When
                             // the target sat before it, the removal did not shift the target, so
-                            // toIndex1 + 1 is just below it. For example, with to at 1 and from at
+                            // toIndex + 1 is just below it. For example, with to at 1 and from at
                             // 4, the entry is inserted at 2.
-                            if (toIndex1 < fromIndex2)
+                            if (toIndex < fromIndex)
                             {
-                                CurrentBookMenusbook.Insert(toIndex1 + 1, fromdata);
+                                CurrentBookMenusbook.Insert(toIndex + 1, fromdata);
                             }
                             else
                             {
-                                CurrentBookMenusbook.Insert(toIndex1, fromdata);
+                                CurrentBookMenusbook.Insert(toIndex, fromdata);
                             }
                             foreach (var item in CurrentBookMenusbook)
                             {
@@ -519,30 +519,30 @@ namespace DalviTra
                         }
                         else
                         {
-                            int toIndex1 = fromData2.menus.IndexOf(todata);
-                            int fromIndex2 = fromData2.menus.IndexOf(fromdata);
+                            int toIndex = fromParent.menus.IndexOf(todata);
+                            int fromIndex = fromParent.menus.IndexOf(fromdata);
 
-                            toData2.menus.Remove(fromdata);
-                            if (toIndex1 > fromIndex2)
+                            toParent.menus.Remove(fromdata);
+                            if (toIndex > fromIndex)
                             {
-                                toData2.menus.Insert(toIndex1, fromdata);
+                                toParent.menus.Insert(toIndex, fromdata);
                             }
                             else
                             {
                                 // After the removal the list is one shorter. This guard keeps the
                                 // insert index within the list, since Insert throws when the index
                                 // exceeds Count.
-                                if (toIndex1 + 1 > toData2.menus.Count)
+                                if (toIndex + 1 > toParent.menus.Count)
                                 {
-                                    toData2.menus.Insert(toIndex1, fromdata);
+                                    toParent.menus.Insert(toIndex, fromdata);
                                 }
                                 else
                                 {
-                                    toData2.menus.Insert(toIndex1 + 1, fromdata);
+                                    toParent.menus.Insert(toIndex + 1, fromdata);
                                 }
                             }
 
-                            foreach (var item in toData2.menus)
+                            foreach (var item in toParent.menus)
                             {
                                 item.UpdateType = item.id == "0" ? 1 : 2;
                             }
@@ -558,20 +558,20 @@ namespace DalviTra
                         }
 
                         fromdata.UpdateType = fromdata.id == "0" ? 1 : 2;
-                        if (fromData2 == null)
+                        if (fromParent == null)
                         {
                             //删除本级项
                             CurrentBookMenusbook.Remove(fromdata);
                         }
                         else
                         {
-                            if (toData2 == null)
+                            if (toParent == null)
                             {
-                                fromData2?.menus.Remove(fromdata);
+                                fromParent?.menus.Remove(fromdata);
                             }
                             else
                             {
-                                fromData2?.menus.Remove(fromdata);
+                                fromParent?.menus.Remove(fromdata);
                             }
                         }
 
@@ -628,11 +628,11 @@ namespace DalviTra
                             return;
                         }
 
-                        var toParentData2 = ParentNode(CurrentBookMenusbook, toParentData.LocalId);
+                        var toGrandparentData = ParentNode(CurrentBookMenusbook, toParentData.LocalId);
 
                         // The parent sits at root level. The entry is lifted to the root list,
                         // placed just before its old parent, and given parent_id 0.
-                        if (toParentData2 == null)
+                        if (toGrandparentData == null)
                         {
                             fromdata.parent_id = 0;
                             toParentData.menus.Remove(fromdata);
@@ -646,15 +646,15 @@ namespace DalviTra
                         else
                         {
                             toParentData?.menus.Remove(fromdata);
-                            if (toParentData2 != null)
+                            if (toGrandparentData != null)
                             {
-                                var index = toParentData2.menus.IndexOf(toParentData) == -1 ? 0 : toParentData2.menus.IndexOf(toParentData);
+                                var index = toGrandparentData.menus.IndexOf(toParentData) == -1 ? 0 : toGrandparentData.menus.IndexOf(toParentData);
                                 // The entry moves into its grandparent, so its parent_id becomes
                                 // the grandparent's server id. This grandparent id must be numeric
                                 // text, or Convert.ToInt32 throws.
-                                fromdata.parent_id = Convert.ToInt32(toParentData2.id);
-                                toParentData2.menus.Insert(index, fromdata);
-                                foreach (var item in toParentData2.menus)
+                                fromdata.parent_id = Convert.ToInt32(toGrandparentData.id);
+                                toGrandparentData.menus.Insert(index, fromdata);
+                                foreach (var item in toGrandparentData.menus)
                                 {
                                     item.UpdateType = item.id == "0" ? 1 : 2;
                                 }
@@ -975,12 +975,12 @@ namespace DalviTra
             if (_currentTipsContent.Equals("新增"))
             {
                 _questioncontent = "确定保存该目录？";
-                _questionconteng2 = "保存后即可在每个目录下添加相应的课件内容。";
+                _questionDetail = "保存后即可在每个目录下添加相应的课件内容。";
             }
             else
             {
                 _questioncontent = "确定更改该目录？";
-                _questionconteng2 = _currentDeleteMenusHaveFiles ? "更改后该目录下课件也会一并被更改，将无法恢复。" : string.Empty;
+                _questionDetail = _currentDeleteMenusHaveFiles ? "更改后该目录下课件也会一并被更改，将无法恢复。" : string.Empty;
             }
 
             // Sort values are assigned before the dialog opens, so the tree that is confirmed
@@ -990,7 +990,7 @@ namespace DalviTra
             // null argument makes the method return without changes.
             SetUpDataMenusParentId(CurrentBookMenusbook, CurrentBookMenusbook.FirstOrDefault()?.parent_id.ToString());
 
-            SmallFilletDialogManager.Show(_questioncontent, _questionconteng2, "确认", "取消", OnSaveDialogResult);
+            SmallFilletDialogManager.Show(_questioncontent, _questionDetail, "确认", "取消", OnSaveDialogResult);
         }
 
         /// <summary>
