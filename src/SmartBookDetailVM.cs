@@ -266,8 +266,8 @@ namespace DalviTra
             {
                 return _rightClick ?? (_rightClick = new RelayCommand<object>(obj =>
                 {
-                    var textBlock = (FrameworkElement)obj;
-                    var file = (SmartPresentationDbModel)textBlock.DataContext;
+                    var element = (FrameworkElement)obj;
+                    var file = (SmartPresentationDbModel)element.DataContext;
 
                     RightMenuManager.Show(new List<ListAlertItem>
                     {
@@ -352,8 +352,8 @@ namespace DalviTra
             {
                 return _mouseLeftButtonDownCommand ?? (_mouseLeftButtonDownCommand = new RelayCommand<object>(obj =>
                 {
-                    var d = (CoursewareBookMenu)obj;
-                    d.IsExpanded = !d.IsExpanded;
+                    var menu = (CoursewareBookMenu)obj;
+                    menu.IsExpanded = !menu.IsExpanded;
                 }));
             }
         }
@@ -1504,11 +1504,11 @@ namespace DalviTra
                     // Only the part before the first space is kept, so "Unit 1" taken becomes
                     // "Unit (1)", and a name that already ends in " (1)" is rebuilt from its stem
                     // instead of growing " (1) (2)".
-                    string[] list1 = name.Split(' ');
-                    if (list1.Length != 0)
+                    string[] nameParts = name.Split(' ');
+                    if (nameParts.Length != 0)
                     {
                         // Split never returns an empty array, so this branch always runs.
-                        name = list1[0] + string.Format(" ({0})", reCount);
+                        name = nameParts[0] + string.Format(" ({0})", reCount);
                     }
 
                     // reCount is a field and keeps counting across recursive calls; callers reset

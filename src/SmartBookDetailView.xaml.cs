@@ -44,8 +44,8 @@ namespace DalviTra
             // subscribers.
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
-                string[] dataFormats = (string[])e.Data.GetData(DataFormats.FileDrop);
-                MessengerHelper.Send(HomeEvents.PptImportWhenOpen, dataFormats);
+                string[] paths = (string[])e.Data.GetData(DataFormats.FileDrop);
+                MessengerHelper.Send(HomeEvents.PptImportWhenOpen, paths);
             }
         }
 
@@ -65,9 +65,9 @@ namespace DalviTra
                     treeViewItem.IsExpanded = !treeViewItem.IsExpanded;
                 }
                 // Copies the expanded state to the model so it survives regenerated containers.
-                if (treeViewItem.DataContext is CoursewareBookMenu coursewareBookUnitRelation)
+                if (treeViewItem.DataContext is CoursewareBookMenu menu)
                 {
-                    coursewareBookUnitRelation.IsExpanded = treeViewItem.IsExpanded;
+                    menu.IsExpanded = treeViewItem.IsExpanded;
                 }
                 Console.WriteLine(treeViewItem.IsExpanded);
                 treeViewItem.Focusable = false;

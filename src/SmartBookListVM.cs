@@ -504,16 +504,15 @@ namespace DalviTra
                 {
                     break;
                 }
-                string path1 = path;
-                path1 = path1 + "\\" + item.name;
-                if (!System.IO.Directory.Exists(path1))
+                string menuPath = path + "\\" + item.name;
+                if (!System.IO.Directory.Exists(menuPath))
                 {
-                    System.IO.Directory.CreateDirectory(path1);
+                    System.IO.Directory.CreateDirectory(menuPath);
                 }
                 else
                 {
-                    path1 = path1 + string.Format("({0})", index);
-                    System.IO.Directory.CreateDirectory(path1);
+                    menuPath = menuPath + string.Format("({0})", index);
+                    System.IO.Directory.CreateDirectory(menuPath);
                     index++;
                 }
 
@@ -524,7 +523,7 @@ namespace DalviTra
                         break;
                     }
                     string fileName = courseware.name + ".qj";
-                    string filePath = path1 + "\\" + fileName;
+                    string filePath = menuPath + "\\" + fileName;
                     // Keyed by file object, so the same file object appearing twice in the tree
                     // would make Add throw. Files are only queued here; nothing is written until
                     // ExportFile runs.
@@ -535,7 +534,7 @@ namespace DalviTra
                 // their folders and queue their files; the outermost call starts the export.
                 if (item.menus != null && item.menus.Count > 0)
                 {
-                    ExportMenu(item.menus.ToList(), path1, null, false);
+                    ExportMenu(item.menus.ToList(), menuPath, null, false);
                 }
             }
 

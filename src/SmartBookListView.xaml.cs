@@ -86,9 +86,9 @@ namespace DalviTra
         private void BookItem_Loaded(object sender, RoutedEventArgs e)
         {
             // A placeholder gets a card on load only if it lies in the visible band.
-            if (sender is Grid grid1 && CheckBookItemIsShow(grid1, out int i))
+            if (sender is Grid grid && CheckBookItemIsShow(grid, out int i))
             {
-                ShowOneBookItem(grid1);
+                ShowOneBookItem(grid);
             }
         }
 
@@ -123,15 +123,15 @@ namespace DalviTra
             // The break below relies on placeholders coming back top to bottom. Once one below the
             // view has no card to release, later ones are skipped.
             Grid[] grids = BookScroll.FindChildList<Grid>("BookItem").ToArray();
-            foreach (Grid grid1 in grids)
+            foreach (Grid grid in grids)
             {
-                if (CheckBookItemIsShow(grid1, out int i))
+                if (CheckBookItemIsShow(grid, out int i))
                 {
-                    ShowOneBookItem(grid1);
+                    ShowOneBookItem(grid);
                 }
                 else
                 {
-                    if (!SaveOneBookItem(grid1) && i == 2)//没有找到可见的数据，那后面的就不用查询了
+                    if (!SaveOneBookItem(grid) && i == 2)//没有找到可见的数据，那后面的就不用查询了
                         break;
                 }
             }

@@ -1,7 +1,7 @@
 namespace DalviTra
 {
     /// <summary>
-    /// A grade option. Its backing field is named _gradeType but is exposed as CourseType.
+    /// A grade option.
     /// </summary>
     public class SmartCourseGradeModel : BaseModel
     {
@@ -17,15 +17,15 @@ namespace DalviTra
 
         public int CourseType
         {
-            get { return _gradeType; }
+            get { return _courseType; }
             set
             {
-                _gradeType = value;
+                _courseType = value;
                 RaisePropertyChanged("CourseType");
             }
         }
 
         private string _gradeName;
-        private int _gradeType;
+        private int _courseType;
     }
 }

@@ -31,7 +31,7 @@ namespace DalviTra
         /// <summary>
         /// Path of the deck to import, set by Show or by the file picker.
         /// </summary>
-        public string _filePath { get; set; }
+        public string FilePath { get; set; }
         public SmartBookDbModel Book
         {
             get
@@ -145,7 +145,7 @@ namespace DalviTra
                         }
                         // The dialog stays open on failure so the user can retry; it closes only
                         // after success.
-                        AddOutsidePPT(_filePath, (bool success, string menu_id) =>
+                        AddOutsidePPT(FilePath, (bool success, string menu_id) =>
                         {
                             if (success) {
                                 TipManager.Tips("导入成功");
@@ -210,7 +210,7 @@ namespace DalviTra
                     // Picking a new file replaces the path and the displayed name; cancelling the
                     // picker only hides the loading overlay.
                     FileManager.ImportFileByType(FileManager.LocalFileType.Ppt, false, (string path) => {
-                        _filePath = path;
+                        FilePath = path;
                         SelectedFilePPTName = System.IO.Path.GetFileName(path);
                     }, () => { 
                         LoadingManager.HideDelay("取消导入");
@@ -222,7 +222,7 @@ namespace DalviTra
         #region 方法
         public void Show(SmartBookDbModel book, string path )
         {
-            _filePath = path;
+            FilePath = path;
             SelectedFilePPTName = System.IO.Path.GetFileName(path);
             Book = book;
             IsShow = true;

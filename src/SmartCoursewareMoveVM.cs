@@ -125,11 +125,11 @@ namespace DalviTra
             // selected.
             MenuSelect = new CoursewareBookMenu();
             finishCallback = finish;
-            foreach (CoursewareBookMenu i in menus)
+            foreach (CoursewareBookMenu menu in menus)
             {
-                if (menu_id == i.id)
+                if (menu_id == menu.id)
                 {
-                    MenuSelect = i;
+                    MenuSelect = menu;
                     break;
                 }
             }

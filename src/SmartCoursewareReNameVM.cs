@@ -66,7 +66,7 @@ namespace DalviTra
                 return okCommand
                     ?? (okCommand = new RelayCommand(() =>
                     {
-                        MoveCourseware();
+                        RenameCourseware();
                     }));
             }
         }
@@ -100,7 +100,7 @@ namespace DalviTra
         /// Despite the name, this only validates the new name and passes it to the caller before
         /// closing.
         /// </summary>
-        public void MoveCourseware()
+        public void RenameCourseware()
         {
             // Only empty input is refused; whitespace or an unchanged name is passed on.
             if (string.IsNullOrEmpty(Name))

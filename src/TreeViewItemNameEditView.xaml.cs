@@ -348,15 +348,15 @@ namespace DalviTra
         /// </summary>
         private void Name_OnKeyDown(object sender, KeyEventArgs e)
         {
-            TextBox Name = (TextBox) sender;
+            TextBox name = (TextBox) sender;
             if (e.Key == Key.Return)
             {
-                if (string.IsNullOrEmpty(Name.Text))
+                if (string.IsNullOrEmpty(name.Text))
                 {
-                    Name.Text = lastName;
+                    name.Text = lastName;
                 }
 
-                Name.IsEnabled = false;
+                name.IsEnabled = false;
                 MessengerHelper.Send(SmartBlockEvents.ModifyBook, Source);
             }
         }
@@ -367,13 +367,13 @@ namespace DalviTra
         /// </summary>
         private void Name_OnLostFocus(object sender, RoutedEventArgs e)
         {
-            TextBox Name = (TextBox) sender;
-            if (string.IsNullOrEmpty(Name.Text))
+            TextBox name = (TextBox) sender;
+            if (string.IsNullOrEmpty(name.Text))
             {
-                Name.Text = lastName;
+                name.Text = lastName;
             }
 
-            Name.IsEnabled = false;
+            name.IsEnabled = false;
         }
 
         /// <summary>
