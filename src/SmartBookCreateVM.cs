@@ -293,7 +293,7 @@ namespace DalviTra
         {
             get
             {
-                return addCover ?? (addCover = new RelayCommand((() =>
+                return addCover ?? (addCover = new RelayCommand(() =>
                 {
                     // Choosing a local image drops the default-cover selection, so CoverPath now
                     // holds a file path that goes through upload.
@@ -303,7 +303,7 @@ namespace DalviTra
                         DefaultCoverSelect = null;
                         CoverPath = path;
                     }
-                })));
+                }));
             }
         }
 
@@ -549,8 +549,7 @@ namespace DalviTra
         {
             editBook.cover_url = coverUrl;
             editBook.book_name = Name;
-            // This reads the backing field preface; it holds the same value as Preface.
-            editBook.preface = preface;
+            editBook.preface = Preface;
             editBook.subject = int.Parse(this.SubjectSelect.Id);
             editBook.grade = int.Parse(this.GradeSelect.Id);
 

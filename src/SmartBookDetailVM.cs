@@ -748,10 +748,9 @@ namespace DalviTra
                 if (allList.Find(e => e.NameText == reName) != null)
                 {
                     //检测到本地有相同的课件存在，提示用户是否重命名
-                    string name = reName;
-                    string newRename = ReName(allList, reName);
+                                        string newRename = ReName(allList, reName);
                     //显示界面
-                    SmallFilletDialogVM.Instance.Show("名为\"" + name + "\"的课件已存在,是否重命名为\"" +
+                    SmallFilletDialogVM.Instance.Show("名为\"" + reName + "\"的课件已存在,是否重命名为\"" +
                                                       newRename +
                                                       "\"", "确定", "取消", (res) =>
                                                         {
@@ -822,10 +821,9 @@ namespace DalviTra
             if (allList.Find(e => e.NameText == reName) != null)
             {
                 //检测到本地有相同的课件存在，提示用户是否重命名
-                string name = reName;
-                string newRename = ReName(allList, reName);
+                                string newRename = ReName(allList, reName);
                 //显示界面
-                SmallFilletDialogVM.Instance.Show("名为\"" + name + "\"的课件已存在,是否重命名为\"" +
+                SmallFilletDialogVM.Instance.Show("名为\"" + reName + "\"的课件已存在,是否重命名为\"" +
                                                   newRename +
                                                   "\"", "确定", "取消", (res) =>
                                                   {
@@ -1125,7 +1123,7 @@ namespace DalviTra
         {
             // Depths are set from the current menus before the server catalog returns, and again
             // after, because the catalog may replace Book.menus.
-            if ((Book?.menus != null && Book.menus.Count > 0))
+            if (Book?.menus != null && Book.menus.Count > 0)
             {
                 SetCurrentNode(Book.menus, 0);
             }
@@ -1152,7 +1150,7 @@ namespace DalviTra
 
         public void RefreshWebCoursewareList(SmartBookDbModel smartbook, Action<SmartBookDbModel> action = null)
         {
-            if ((smartbook?.menus != null && smartbook.menus.Count > 0))
+            if (smartbook?.menus != null && smartbook.menus.Count > 0)
             {
                 SetCurrentNode(smartbook.menus, 0);
             }

@@ -24,7 +24,7 @@ namespace DalviTra
             // card. A new card is built only when none survive.
             for (int i = weakReferences.Count - 1; i >= 0; i--)
             {
-                SmartBookItemView view = (weakReferences[i].Target as SmartBookItemView);
+                SmartBookItemView view = weakReferences[i].Target as SmartBookItemView;
                 if (view != null)
                 {
                     weakReferences.RemoveAt(i);

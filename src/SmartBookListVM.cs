@@ -259,9 +259,8 @@ namespace DalviTra
                 switch ((SmartBlockEvents)msg.msgId)
                 {
                     case SmartBlockEvents.SECOND_LEVEL_CURRICULUM_SELECTED:
-                        if (msg.data is SmartCourseEditionModel)
+                        if (msg.data is SmartCourseEditionModel model)
                         {
-                            SmartCourseEditionModel model = msg.data as SmartCourseEditionModel;
                             // CurrentIndex 0 is a subject selection. It replaces the grade list
                             // and drops the versions that belonged to the previous subject.
                             // CurrentIndex 1 is a grade selection and fills the versions.
@@ -565,8 +564,7 @@ namespace DalviTra
                 // Exports one file at a time. The next file starts only from the completion
                 // callback below, so downloads and zip writes never overlap within one queue.
                 ICoursewareFile file = exportFileList.Keys.ToList()[0];
-                string path = "";
-                exportFileList.TryGetValue(file, out path);
+                exportFileList.TryGetValue(file, out string path);
                 // Remembers the file being downloaded so the cancel handler in ExportOneBook can
                 // stop that download. It is cleared again as soon as the download callback runs.
                 fileModel = file;
@@ -588,7 +586,7 @@ namespace DalviTra
                          // 8 files done gives (int)(3 / 8.0 * 100) = 37. FileCount is the size of
                          // the queue when the outermost ExportMenu call finished, so it is the divisor
                          // for every file.
-                         MessengerHelper.Send(HomeEvents.PRESENTATION_EXPORT_VIEW_PROGRESS, (int)((double)CompleteFileCount / (double)FileCount * 100));
+                         MessengerHelper.Send(HomeEvents.PRESENTATION_EXPORT_VIEW_PROGRESS, (int)((double)CompleteFileCount / FileCount * 100));
                          exportFileList.Remove(file);
                          ExportFile();
                      });

@@ -48,7 +48,7 @@ namespace DalviTra
                     MessengerHelper.Send(SmartBlockEvents.SECOND_LEVEL_CURRICULUM_SELECTED, model);
                     // Closes only for an edition without children. Editions with children keep the
                     // popup open for a deeper pick.
-                    if (model.ChildModels == null || (model.ChildModels != null && model.ChildModels.Count == 0))
+                    if (model.ChildModels == null || model.ChildModels.Count == 0)
                         subjectPopup.IsOpen = false;
                 }
             }

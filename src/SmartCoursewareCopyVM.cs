@@ -93,8 +93,7 @@ namespace DalviTra
                     ?? (previewMouseDownCommand = new RelayCommand<object>
                     (obj =>
                     {
-                        CoursewareBookMenu menu = (CoursewareBookMenu)obj;
-                        MenuSelect = menu;
+                        MenuSelect = (CoursewareBookMenu)obj;
                     }
                     ));
             }
@@ -202,7 +201,7 @@ namespace DalviTra
         private void CopyCourseware()
         {
             // An empty placeholder menu from Show counts as no selection.
-            if (MenuSelect == null || ( MenuSelect != null && string.IsNullOrEmpty(MenuSelect.id) ))
+            if (MenuSelect == null || string.IsNullOrEmpty(MenuSelect.id))
             {
                 TipManager.Tips("请选择要复制到的目录");
                 return;

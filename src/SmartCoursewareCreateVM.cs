@@ -160,8 +160,7 @@ namespace DalviTra
                     ?? (previewMouseDownCommand = new RelayCommand<object>
                     (obj =>
                     {
-                        CoursewareBookMenu menu = (CoursewareBookMenu)obj;
-                        MenuSelect = menu;
+                        MenuSelect = (CoursewareBookMenu)obj;
                     }
                     ));
             }
@@ -225,7 +224,7 @@ namespace DalviTra
                 TipManager.Tips("请填写课件名称");
                 return;
             }
-            if (MenuSelect == null || ( MenuSelect != null && string.IsNullOrEmpty(MenuSelect.id) ))
+            if (MenuSelect == null || string.IsNullOrEmpty(MenuSelect.id))
             {
                 TipManager.Tips("请选择目录");
                 return;

@@ -138,7 +138,7 @@ namespace DalviTra
                             return;
                         }
                         // An empty placeholder menu from Show counts as no selection.
-                        if (( MenuSelect == null ) || ( MenuSelect != null && string.IsNullOrEmpty(MenuSelect.id) ))
+                        if (MenuSelect == null || string.IsNullOrEmpty(MenuSelect.id))
                         {
                             TipManager.Tips("请选择目录");
                             return;
@@ -182,8 +182,7 @@ namespace DalviTra
                     ?? (previewMouseDownCommand = new RelayCommand<object>
                     (obj =>
                     {
-                        CoursewareBookMenu menu = (CoursewareBookMenu)obj;
-                        MenuSelect = menu;
+                        MenuSelect = (CoursewareBookMenu)obj;
                     }
                     ));
             }

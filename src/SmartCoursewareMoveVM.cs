@@ -86,8 +86,7 @@ namespace DalviTra
                     ?? (previewMouseDownCommand = new RelayCommand<object>
                     (obj =>
                     {
-                        CoursewareBookMenu menu = (CoursewareBookMenu)obj;
-                        MenuSelect = menu;
+                        MenuSelect = (CoursewareBookMenu)obj;
                     }
                     ));
             }
@@ -142,7 +141,7 @@ namespace DalviTra
         private void MoveCourseware()
         {
             // An empty placeholder menu from Show counts as no selection.
-            if (MenuSelect == null || ( MenuSelect != null && string.IsNullOrEmpty(MenuSelect.id) ))
+            if (MenuSelect == null || string.IsNullOrEmpty(MenuSelect.id))
             {
                 TipManager.Tips("请选择要移动到的目录");
                 return;

@@ -72,8 +72,7 @@ namespace DalviTra
             {
                 // NodeName's setter writes NodeSource back. That re-enters this callback only if
                 // the value differs, so the round trip stops after one step.
-                var val = (string) e.NewValue;
-                view.NodeName = val;
+                view.NodeName = (string) e.NewValue;
             }
         }
 
@@ -105,8 +104,7 @@ namespace DalviTra
             TreeViewItemNameEditView view = d as TreeViewItemNameEditView;
             if (e.NewValue != null)
             {
-                var val = (bool) e.NewValue;
-                view.IfCanEdit = val;
+                view.IfCanEdit = (bool) e.NewValue;
             }
         }
 
@@ -154,8 +152,7 @@ namespace DalviTra
             TreeViewItemNameEditView view = d as TreeViewItemNameEditView;
             if (e.NewValue != null)
             {
-                var val = (int) e.NewValue;
-                view.CurrentNodeLevel = val;
+                view.CurrentNodeLevel = (int) e.NewValue;
             }
         }
 
@@ -183,8 +180,7 @@ namespace DalviTra
             TreeViewItemNameEditView view = d as TreeViewItemNameEditView;
             if (e.NewValue != null)
             {
-                var val = (bool) e.NewValue;
-                view.IfCanClickButton = val;
+                view.IfCanClickButton = (bool) e.NewValue;
             }
         }
 
@@ -264,7 +260,7 @@ namespace DalviTra
             set
             {
                 ifCanEdit = value;
-                if (value == true)
+                if (value)
                 {
                     lastName = TxtName.Text;
                     EditBtn.Visibility = Visibility.Collapsed;
