@@ -748,7 +748,7 @@ namespace DalviTra
                 if (allList.Find(e => e.NameText == reName) != null)
                 {
                     //检测到本地有相同的课件存在，提示用户是否重命名
-                                        string newRename = ReName(allList, reName);
+                    string newRename = ReName(allList, reName);
                     //显示界面
                     SmallFilletDialogVM.Instance.Show("名为\"" + reName + "\"的课件已存在,是否重命名为\"" +
                                                       newRename +
@@ -821,7 +821,7 @@ namespace DalviTra
             if (allList.Find(e => e.NameText == reName) != null)
             {
                 //检测到本地有相同的课件存在，提示用户是否重命名
-                                string newRename = ReName(allList, reName);
+                string newRename = ReName(allList, reName);
                 //显示界面
                 SmallFilletDialogVM.Instance.Show("名为\"" + reName + "\"的课件已存在,是否重命名为\"" +
                                                   newRename +
