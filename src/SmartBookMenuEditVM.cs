@@ -446,19 +446,10 @@ namespace DalviTra
                         }
                         else
                         {
-                            var toParentNode = ParentNode(CurrentBookMenusbook, toParent.LocalId);
-                            if (toParentNode != null)
-                            {
-                                var toIndex = toParent.menus.IndexOf(todata) == -1 ? 0 : toParent.menus.IndexOf(todata);
-                                // The dragged entry goes into the target's parent, just before the
-                                // target, falling back to 0 when the target is not found.
-                                toParent.menus.Insert(toIndex, fromdata);
-                            }
-                            else
-                            {
-                                var toIndex = toParent.menus.IndexOf(todata) == -1 ? 0 : toParent.menus.IndexOf(todata);
-                                toParent.menus.Insert(toIndex, fromdata);
-                            }
+                            var toIndex = toParent.menus.IndexOf(todata) == -1 ? 0 : toParent.menus.IndexOf(todata);
+                            // The dragged entry goes into the target's parent, just before the
+                            // target, falling back to 0 when the target is not found.
+                            toParent.menus.Insert(toIndex, fromdata);
 
                             foreach (var data in toParent.menus)
                             {
@@ -645,28 +636,16 @@ namespace DalviTra
                         }
                         else
                         {
-                            toParentData?.menus.Remove(fromdata);
-                            if (toGrandparentData != null)
+                            toParentData.menus.Remove(fromdata);
+                            var index = toGrandparentData.menus.IndexOf(toParentData) == -1 ? 0 : toGrandparentData.menus.IndexOf(toParentData);
+                            // The entry moves into its grandparent, so its parent_id becomes the
+                            // grandparent's server id. This grandparent id must be numeric text, or
+                            // Convert.ToInt32 throws.
+                            fromdata.parent_id = Convert.ToInt32(toGrandparentData.id);
+                            toGrandparentData.menus.Insert(index, fromdata);
+                            foreach (var item in toGrandparentData.menus)
                             {
-                                var index = toGrandparentData.menus.IndexOf(toParentData) == -1 ? 0 : toGrandparentData.menus.IndexOf(toParentData);
-                                // The entry moves into its grandparent, so its parent_id becomes
-                                // the grandparent's server id. This grandparent id must be numeric
-                                // text, or Convert.ToInt32 throws.
-                                fromdata.parent_id = Convert.ToInt32(toGrandparentData.id);
-                                toGrandparentData.menus.Insert(index, fromdata);
-                                foreach (var item in toGrandparentData.menus)
-                                {
-                                    item.UpdateType = item.id == "0" ? 1 : 2;
-                                }
-                            }
-                            else
-                            {
-                                var index = CurrentBookMenusbook.IndexOf(toParentData) == -1 ? 0 : CurrentBookMenusbook.IndexOf(toParentData);
-                                CurrentBookMenusbook.Insert(index, fromdata);
-                                foreach (var item in CurrentBookMenusbook)
-                                {
-                                    item.UpdateType = item.id == "0" ? 1 : 2;
-                                }
+                                item.UpdateType = item.id == "0" ? 1 : 2;
                             }
                         }
                     }
